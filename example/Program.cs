@@ -16,41 +16,57 @@ public static class Program
 {
     public static void Main()
     {
-        Scenes.Register();
-        SceneManager.LoadScene("StartScene");
-        Host.Frame();
+        Boot();
         Show();
         string line;
         while (!Host.quit && (line = Console.ReadLine()) != null)
         {
-            var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0)
-            {
-                continue;
-            }
-            try
-            {
-                Command(words);
-            }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
-            {
-                Console.WriteLine("commands: wait N | hold KEYS N | press KEY | activate | pause | click NAME | map");
-            }
+            Command(line);
         }
     }
 
-    private static void Command(string[] words)
+    /// <summary>
+    /// Loads StartScene and runs its first frame.
+    /// </summary>
+    public static void Boot()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene("StartScene");
+        Host.Frame();
+    }
+
+    /// <summary>
+    /// Carries out one typed command, then shows the screen.
+    /// </summary>
+    public static void Command(string line)
+    {
+        var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        try
+        {
+            if (words.Length > 0 && Run(words))
+            {
+                Show();
+            }
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+        {
+            Console.WriteLine("commands: wait N | hold KEYS N | press KEY | activate | pause | click NAME | map");
+        }
+    }
+
+    private static bool Run(string[] words)
     {
         switch (words[0])
         {
             case "wait":
-                Run(int.Parse(words[1]));
+                Frames(int.Parse(words[1]));
                 break;
             case "hold":
-                Run(int.Parse(words[2]), words[1].Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray());
+                Frames(int.Parse(words[2]), words[1].Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray());
                 break;
             case "press":
-                Run(1, Enum.Parse<KeyCode>(words[1], true));
+                Frames(1, Enum.Parse<KeyCode>(words[1], true));
+                Frames(1);
                 break;
             case "activate":
                 // The Activate action reaches the objects whose PlayerInput sends it.
@@ -58,32 +74,32 @@ public static class Program
                 {
                     go.SendMessage("OnActivate");
                 }
-                Run(1);
+                Frames(1);
                 break;
             case "pause":
                 foreach (var go in Receivers<HUD>())
                 {
                     go.SendMessage("OnPause");
                 }
-                Run(1);
+                Frames(1);
                 break;
             case "click":
                 var button = Array.Find(UnityEngine.Object.FindObjectsOfType<Button>(), b => b.gameObject.name.Equals(words[1], StringComparison.OrdinalIgnoreCase));
                 if (button == null)
                 {
                     Console.WriteLine("no button " + words[1] + " on screen");
-                    return;
+                    return false;
                 }
                 button.onClick.Invoke();
-                Run(1);
+                Frames(1);
                 break;
             case "map":
                 Map();
-                return;
+                return false;
             default:
                 throw new FormatException();
         }
-        Show();
+        return true;
     }
 
     private static IEnumerable<GameObject> Receivers<T>() where T : Component
@@ -91,7 +107,7 @@ public static class Program
         return UnityEngine.Object.FindObjectsOfType<T>().Select(c => c.gameObject).Distinct();
     }
 
-    private static void Run(int frames, params KeyCode[] held)
+    private static void Frames(int frames, params KeyCode[] held)
     {
         for (int i = 0; i < frames && !Host.quit; i++)
         {
