@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        A, B, D, E, P, Q, S, W, UpArrow, DownArrow, RightArrow, LeftArrow,
+        A, B, D, P, Q, S, W, UpArrow, DownArrow, RightArrow, LeftArrow,
     }
 
     /// <summary>
@@ -105,11 +105,9 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public float speed = 1f;
-        public string state;
 
         public void Play(string stateName)
         {
-            state = stateName;
         }
     }
 
@@ -124,8 +122,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-
         public void Play()
         {
         }

@@ -21,8 +21,8 @@ namespace UnityEngine
             public bool done;
         }
 
-        public const float frameTime = 1f / 60f;
-        public const float fixedTime = 0.02f;
+        private const float frameTime = 1f / 60f;
+        private const float fixedTime = 0.02f;
 
         /// <summary>
         /// The builders of the scenes that SceneManager.LoadScene can load, by name.

@@ -19,7 +19,6 @@ namespace UnityEngine
 
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-        public static Vector2 operator *(Vector2 v, float d) { return new Vector2(v.x * d, v.y * d); }
         public override string ToString() { return "(" + x.ToString("0.##") + ", " + y.ToString("0.##") + ")"; }
     }
 
@@ -61,9 +60,7 @@ namespace UnityEngine
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return a * d; }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).magnitude < 1e-5f; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
@@ -85,8 +82,6 @@ namespace UnityEngine
 
         public static float Distance(Vector2Int a, Vector2Int b) { return (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y)); }
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x + b.x, a.y + b.y); }
-        public static implicit operator Vector2(Vector2Int v) { return new Vector2(v.x, v.y); }
-        public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
     /// <summary>
@@ -95,8 +90,6 @@ namespace UnityEngine
     public struct Quaternion
     {
         public float z;
-
-        public static Quaternion identity { get { return new Quaternion(); } }
 
         public static Quaternion Euler(float x, float y, float z) { return new Quaternion { z = z }; }
 

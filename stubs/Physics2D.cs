@@ -10,7 +10,6 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints2D
     {
-        None = 0,
         FreezePositionX = 1,
         FreezePositionY = 2,
         FreezeRotation = 4,

@@ -36,7 +36,7 @@ namespace CreativeSpore.SuperTilemapEditor
 
     public class STETilemap : Component
     {
-        public const uint Empty = uint.MaxValue;
+        private const uint Empty = uint.MaxValue;
         private readonly Dictionary<(int, int), uint> _cells = new Dictionary<(int, int), uint>();
 
         public Vector2 CellSize = new Vector2(1, 1);
