@@ -96,14 +96,14 @@ public static class Play
     }
 
     /// <summary>
-    /// Stands beside the repairable with enough ore, and activates.
+    /// Stands beside the repairable with ore to spare, and activates.
     /// </summary>
     public static void Repair(Repairable repairable)
     {
         player.transform.position = repairable.transform.position + new Vector3(20, 0);
-        Game.instance.playerData.iron += repairable.ironRequirement;
-        Game.instance.playerData.silver += repairable.silverRequirement;
-        Game.instance.playerData.gold += repairable.goldRequirement;
+        Game.instance.playerData.iron += 100;
+        Game.instance.playerData.silver += 100;
+        Game.instance.playerData.gold += 100;
         Do("wait 1");
         Do("activate");
     }
