@@ -96,7 +96,7 @@ namespace UnityEngine
                 }
                 if (!active)
                 {
-                    _routines.ForEach(r => r.done |= r.owner == behaviour);
+                    _routines.ForEach(r => r.done |= ReferenceEquals(r.owner, behaviour));
                 }
             }
             foreach (var child in go.transform.children.ToArray())
