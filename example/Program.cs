@@ -41,31 +41,36 @@ public static class Program
     public static void Command(string line)
     {
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        int frames = 1;
+        var keys = new KeyCode[0];
         try
         {
-            if (words.Length > 0 && Run(words))
+            if (words.Length == 0)
             {
-                Show();
+                return;
+            }
+            if (words[0] == "wait" || words[0] == "hold")
+            {
+                frames = int.Parse(words[words.Length - 1]);
+            }
+            if (words[0] == "hold" || words[0] == "press")
+            {
+                keys = words[1].Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();
             }
         }
         catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
         {
-            Console.WriteLine("commands: wait N | hold KEYS N | press KEY | activate | pause | click NAME | map");
+            words = new[] { "help" };
         }
-    }
 
-    private static bool Run(string[] words)
-    {
         switch (words[0])
         {
             case "wait":
-                Frames(int.Parse(words[1]));
-                break;
             case "hold":
-                Frames(int.Parse(words[2]), words[1].Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray());
+                Frames(frames, keys);
                 break;
             case "press":
-                Frames(1, Enum.Parse<KeyCode>(words[1], true));
+                Frames(1, keys);
                 Frames(1);
                 break;
             case "activate":
@@ -84,22 +89,23 @@ public static class Program
                 Frames(1);
                 break;
             case "click":
-                var button = Array.Find(UnityEngine.Object.FindObjectsOfType<Button>(), b => b.gameObject.name.Equals(words[1], StringComparison.OrdinalIgnoreCase));
+                var button = Array.Find(UnityEngine.Object.FindObjectsOfType<Button>(), b => words.Length > 1 && b.gameObject.name.Equals(words[1], StringComparison.OrdinalIgnoreCase));
                 if (button == null)
                 {
-                    Console.WriteLine("no button " + words[1] + " on screen");
-                    return false;
+                    Console.WriteLine("no such button on screen");
+                    return;
                 }
                 button.onClick.Invoke();
                 Frames(1);
                 break;
             case "map":
                 Map();
-                return false;
+                return;
             default:
-                throw new FormatException();
+                Console.WriteLine("commands: wait N | hold KEYS N | press KEY | activate | pause | click NAME | map");
+                return;
         }
-        return true;
+        Show();
     }
 
     private static IEnumerable<GameObject> Receivers<T>() where T : Component
