@@ -4,9 +4,7 @@ using System.Linq;
 using System.Reflection;
 using CreativeSpore.SuperTilemapEditor;
 using OMM.RDG;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static Play;
 
