@@ -21,6 +21,7 @@ public class BigRockBoy : MonoBehaviour
     private Vector3 _intendedDirection;
     private Vector3 _prevDirection;
     private int _turnCounter;
+    private bool _windingUp;
 
     private void Start()
     {
@@ -62,7 +63,11 @@ public class BigRockBoy : MonoBehaviour
                 }
                 else if (Mathf.Abs(diffFromTarget) < 200f && Mathf.Abs(diffFromTarget) > 16f)
                 {
-                    StartCoroutine(Windup());
+                    // One windup at a time; a new one starts only after the last charge.
+                    if (!_windingUp)
+                    {
+                        StartCoroutine(Windup());
+                    }
                 }
                 else
                 {
@@ -75,6 +80,7 @@ public class BigRockBoy : MonoBehaviour
 
     private IEnumerator Windup(){
         print("Windup");
+        _windingUp = true;
         // The direction is taken before the 3 second wait, so the charge aims where the player
         // stood at windup.
         Vector3 towardPlayer = Game.instance.player.transform.position - transform.position;
@@ -86,5 +92,6 @@ public class BigRockBoy : MonoBehaviour
         // A charge speed of 300 is six times the walking speed of 50.
         rigidBody.velocity = intendedDirection * 300f;
         _intendedDirection = intendedDirection;
+        _windingUp = false;
     }
 }

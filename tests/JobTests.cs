@@ -313,6 +313,9 @@ public class JobTests
         }
         Assert.InRange(frames, 170, 190);
         Assert.Equal(-300, boy.velocity.x, 3);
+        // One windup gives one charge, and the boy stays stopped within 16 units.
+        Do("wait 10");
+        Assert.Equal(0, boy.velocity.x, 3);
     }
 
     [Fact]
