@@ -80,7 +80,7 @@ public class FollowPlayer : MonoBehaviour
         raycastHit2D = Physics2D.BoxCast(moveCastBegin, new Vector2(10, 10), 0, horOrVerDir, moveCastDistance, raycastMask);
         if (raycastHit2D.collider == null)
         {
-            return horOrVerDir;
+            return horOrVerDir.normalized;
         }
         horOrVerDir = towardPlayer;
         if (Mathf.Abs(horOrVerDir.x) > Mathf.Abs(horOrVerDir.y))
@@ -94,7 +94,7 @@ public class FollowPlayer : MonoBehaviour
         raycastHit2D = Physics2D.BoxCast(moveCastBegin, new Vector2(10, 10), 0, horOrVerDir, moveCastDistance, raycastMask);
         if (raycastHit2D.collider == null)
         {
-            return horOrVerDir;
+            return horOrVerDir.normalized;
         }
         return towardPlayer;
     }

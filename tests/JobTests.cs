@@ -271,6 +271,12 @@ public class JobTests
         player.transform.position = bot.transform.position + new Vector3(200, 0);
         Do("wait 180");
         Assert.InRange(Distance(bot, player.transform), 16, 96);
+
+        // With the way to the player blocked, it goes along one axis at full speed.
+        player.transform.position = bot.transform.position + new Vector3(300, 400);
+        Find<Wall>().transform.position = bot.transform.position + new Vector3(18, 24);
+        Do("wait 2");
+        Assert.Equal(50, ((Vector3)bot.GetComponent<Rigidbody2D>().velocity).magnitude, 3);
     }
 
     [Fact]
