@@ -25,6 +25,11 @@ public class RepairUI : MonoBehaviour
 
     private Repairable _repairable;
 
+    public Repairable repairable
+    {
+        get { return _repairable; }
+    }
+
     public void Show(Repairable repairable)
     {
         _repairable = repairable;

@@ -31,9 +31,9 @@ public class Repairable : MonoBehaviour
 
     private void OnActivate()
     {
-        // A repair only goes through while the prompt is showing, and UpdateRepairUI shows it only
-        // within 32 units.
-        if (CanRepair() && repairUI.gameObject.activeSelf)
+        // A repair only goes through while the prompt is showing for this one, and UpdateRepairUI
+        // shows it only within 32 units.
+        if (CanRepair() && repairUI.gameObject.activeSelf && repairUI.repairable == this)
         {
             SetFunctioningState(true);
             // CanRepair has just confirmed each supply covers its cost, so these subtractions
@@ -122,8 +122,9 @@ public class Repairable : MonoBehaviour
         {
             repairUI.Show(this);
         }
-        else
+        else if (repairUI.repairable == this)
         {
+            // A prompt shared with another repairable is left to the one it shows.
             repairUI.Hide();
         }
     }

@@ -234,6 +234,16 @@ public class JobTests
         Assert.False(ui.gameObject.activeSelf);
         Assert.Equal(1, Game.instance.playerData.iron);
         Assert.Equal(0, Game.instance.playerData.silver);
+
+        // A prompt shared with broken repairables far away, one coming before the near one and one
+        // after it, still shows for the near one and repairs it alone.
+        var broken = UnityEngine.Object.FindObjectsOfType<Repairable>().Where(r => !r.isFunctioning).ToArray();
+        var near = Lonely(r => !r.isFunctioning && r != broken[0] && r != broken[^1]);
+        broken[0].repairUI = near.repairUI;
+        broken[^1].repairUI = near.repairUI;
+        Repair(near);
+        Assert.True(near.isFunctioning);
+        Assert.False(broken[0].isFunctioning || broken[^1].isFunctioning);
     }
 
     [Fact]
