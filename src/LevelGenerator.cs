@@ -147,6 +147,7 @@ public class LevelGenerator : MonoBehaviour
         // Tiles are only rebuilt once, after the whole grid is written, instead of per SetTile
         // call.
         tileMap.Refresh(true, true, false, false);
+        shadowMap.Refresh(true, true, false, false);
         decorationMap.Refresh(true, true, false, false);
     }
 
@@ -371,7 +372,7 @@ public class LevelGenerator : MonoBehaviour
             {
                 int index = startIndex + i;
                 // A band smaller than its enemy count simply spawns fewer.
-                if (index >= walkableTiles.Count)
+                if (index >= endIndex)
                     break;
                 int chosenEnemy = ChooseRandomEnemy();
                 GameObject go = Instantiate(enemyPrefabs[chosenEnemy]);
