@@ -26,6 +26,7 @@ public class Typewriter : MonoBehaviour
         _textToDisplay = text;
         _currentPosition = 0;
         _exitTriggered = false;
+        StopAllCoroutines();
         StartCoroutine(ShowTextCoroutine());
     }
 

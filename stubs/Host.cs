@@ -134,6 +134,14 @@ namespace UnityEngine
             Step(routine);
         }
 
+        /// <summary>
+        /// Stops the owner's coroutines; its Invokes go on.
+        /// </summary>
+        internal static void StopCoroutines(MonoBehaviour owner)
+        {
+            _routines.ForEach(r => r.done |= ReferenceEquals(r.owner, owner) && r.method == null);
+        }
+
         internal static void Invoke(MonoBehaviour owner, string method, float delay)
         {
             _routines.Add(new Routine { owner = owner, method = method, at = time + delay, frame = _frameCount });

@@ -400,6 +400,11 @@ namespace UnityEngine
             Host.StartCoroutine(this, routine);
         }
 
+        public void StopAllCoroutines()
+        {
+            Host.StopCoroutines(this);
+        }
+
         public void Invoke(string methodName, float time)
         {
             Host.Invoke(this, methodName, time);
