@@ -65,7 +65,7 @@ public class Killable : MonoBehaviour
     {
         StartCoroutine(Die());
 
-        // 4) Disable player control
+        // Disable player control
         GetComponent<PlayerMovement>().enabled = false;
 
         // Six shake cycles at half intensity, each offset up to 16 units.
@@ -127,7 +127,7 @@ public class Killable : MonoBehaviour
                 (child as MonoBehaviour).enabled = false;
             }
         }
-        // 2) Play death animation
+        // Play death animation
         float percent = 0f;
         var baseScale = transform.localScale;
         while (percent < 1f)
