@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Killable : MonoBehaviour
 {
-    public int curentHealth { get; set; }
+    public int currentHealth { get; set; }
     public int maxHealth;
 
     public SpriteRenderer flashSprite;
@@ -16,7 +16,7 @@ public class Killable : MonoBehaviour
 
     private void Start()
     {
-        curentHealth = maxHealth;
+        currentHealth = maxHealth;
         _isPlayer = gameObject.CompareTag("Player");
     }
 
@@ -28,18 +28,18 @@ public class Killable : MonoBehaviour
             StartCoroutine(Flash());
         }
 
-        curentHealth -= damage;
+        currentHealth -= damage;
 
         // Kill can run again on later hits. _dying inside Kill keeps the death sequence to a
         // single run.
-        if (curentHealth <= 0)
+        if (currentHealth <= 0)
         {
             Kill();
         }
 
-        if (curentHealth > maxHealth)
+        if (currentHealth > maxHealth)
         {
-            curentHealth = maxHealth;
+            currentHealth = maxHealth;
         }
     }
 

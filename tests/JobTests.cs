@@ -258,7 +258,7 @@ public class JobTests
         Assert.Equal(76, player.GetComponent<PlayerMovement>().moveSpeed);
         player.GetComponent<Killable>().TakeDamage(15);
         Repair(Station("HP").repairable);
-        Assert.Equal(15, player.GetComponent<Killable>().curentHealth);
+        Assert.Equal(15, player.GetComponent<Killable>().currentHealth);
 
         var ship = Station("Ship");
         for (int i = 0; i < 3; i++)
@@ -299,7 +299,7 @@ public class JobTests
         player.transform.position = bot.transform.position + new Vector3(600, 0);
         var enemy = Spawn(Find<LevelGenerator>().enemyPrefabs[0], bot.transform.position + new Vector3(0, 60)).GetComponent<Killable>();
         Do("wait 150");
-        Assert.Equal(2, enemy.curentHealth);
+        Assert.Equal(2, enemy.currentHealth);
         Assert.True(Find<Bullet>() == null);
     }
 
@@ -311,11 +311,11 @@ public class JobTests
         var prefabs = Find<LevelGenerator>().enemyPrefabs;
         var killable = player.GetComponent<Killable>();
         var biter = Spawn(prefabs[0], player.transform.position + new Vector3(150, 0));
-        Assert.True(Until(() => killable.curentHealth < 20, 200));
+        Assert.True(Until(() => killable.currentHealth < 20, 200));
         Assert.InRange(Distance(biter.transform, player.transform), 0, 50);
-        Assert.Equal(15, killable.curentHealth);
+        Assert.Equal(15, killable.currentHealth);
         Do("wait 61");
-        Assert.Equal(10, killable.curentHealth);
+        Assert.Equal(10, killable.currentHealth);
         UnityEngine.Object.Destroy(biter);
 
         var boy = Spawn(prefabs[1], player.transform.position + new Vector3(400, 0)).GetComponent<Rigidbody2D>();
@@ -342,7 +342,7 @@ public class JobTests
         var drill = player.GetComponent<DrillController>();
         var enemy = Spawn(Find<LevelGenerator>().enemyPrefabs[0], drill.attackPoint.position).GetComponent<Killable>();
         Do("wait 60");
-        Assert.Equal(2, enemy.curentHealth);
+        Assert.Equal(2, enemy.currentHealth);
         Assert.True(Until(() => enemy == null, 150));
     }
 

@@ -37,10 +37,10 @@ public class RuleTests
         ClearEnemies();
         var killable = player.GetComponent<Killable>();
         killable.TakeDamage(-10);
-        Assert.Equal(20, killable.curentHealth);
+        Assert.Equal(20, killable.currentHealth);
         killable.TakeDamage(15);
         killable.TakeDamage(-30);
-        Assert.Equal(20, killable.curentHealth);
+        Assert.Equal(20, killable.currentHealth);
 
         killable.TakeDamage(20);
         killable.TakeDamage(5);
