@@ -21,8 +21,8 @@ public class HUD : MonoBehaviour
         silverLabel.SetText(Game.instance.playerData.silver.ToString());
         goldLabel.SetText(Game.instance.playerData.gold.ToString());
         var killable = Game.instance.player.GetComponent<Killable>();
-        // The casts avoid integer division, which would give 0 at anything below full health.
-        var percent = (float)killable.currentHealth / (float)killable.maxHealth;
+        // The cast avoids integer division, which would give 0 at anything below full health.
+        var percent = (float)killable.currentHealth / killable.maxHealth;
         // The right anchor sets the bar width: 15 of 20 health gives 0.75.
         playerHPBar.rectTransform.anchorMax = new Vector2(percent, 1);
         
