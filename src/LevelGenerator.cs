@@ -283,7 +283,6 @@ public class LevelGenerator : MonoBehaviour
     private void PlaceBots(RandomDungeon dungeon)
     {
         List<Vector2Int> walkableTiles = dungeon.WalkableTilePositions();
-        Vector2Int initialTilePosition = dungeon.primaryPathPositions[0];
 
         // 1000 random swaps roughly shuffle the floor list so bots land at random spots.
         for (int k = 0; k < 1000; ++k)
