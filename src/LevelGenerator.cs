@@ -347,16 +347,16 @@ public class LevelGenerator : MonoBehaviour
             return Vector2Int.Distance(i1, initialTilePosition).CompareTo(Vector2Int.Distance(i2, initialTilePosition));
         });
 
-        int totalEnemies = 4;
+        int chunkCount = 4;
 
         // The sorted floor is cut into 4 equal bands by distance; band x gets (x + 1) * 4 enemies,
         // so 4, 8, 12, 16 from near to far.
-        int enemiesPerChunk = walkableTiles.Count / totalEnemies;
-        for (int x = 0; x < totalEnemies; x++)
+        int tilesPerChunk = walkableTiles.Count / chunkCount;
+        for (int x = 0; x < chunkCount; x++)
         {
             int totalEnemiesInSection = (x + 1) * 4;
-            int startIndex = x * enemiesPerChunk;
-            int endIndex = x * enemiesPerChunk + enemiesPerChunk;
+            int startIndex = x * tilesPerChunk;
+            int endIndex = x * tilesPerChunk + tilesPerChunk;
             // Shuffling only inside a band keeps enemies at that band's distance while randomising
             // their spots.
             for (int k = 0; k < 1000; ++k)
