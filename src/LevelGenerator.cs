@@ -83,7 +83,7 @@ public class LevelGenerator : MonoBehaviour
     private bool GenerateLevel()
     {
         GenerateTilemapFromDungeon(_randomDungeon);
-        if (!PlaceDummyObjectAtBeginning(_randomDungeon))
+        if (!PlacePlayerAtBeginning(_randomDungeon))
             return false;
         PlaceBots(_randomDungeon);
         PlaceEnemies(_randomDungeon);
@@ -244,7 +244,7 @@ public class LevelGenerator : MonoBehaviour
         return Wall(dungeon.TileType(x, y + 1)) || dungeon.TileType(x, y + 1) == 'r';
     }
 
-    private bool PlaceDummyObjectAtBeginning(RandomDungeon dungeon)
+    private bool PlacePlayerAtBeginning(RandomDungeon dungeon)
     {
         Vector2Int beginningPosition = dungeon.PositionForSpecificTile('p');
         var obj = Instantiate(playerPrefab);
