@@ -310,24 +310,24 @@ public class LevelGenerator : MonoBehaviour
     /// </summary>
     private int ChooseRandomBot()
     {
-        int tupleCount = botPrefabs.Count;
-        var tuples = new List<int>();
-        for (int i = 0; i < tupleCount; ++i)
+        int weightCount = botPrefabs.Count;
+        var weights = new List<int>();
+        for (int i = 0; i < weightCount; ++i)
         {
-            int val = (tupleCount - i);
+            int val = (weightCount - i);
             float mod = val / 2.0f;
-            tuples.Add(Mathf.FloorToInt(val * (mod *= 100)));
+            weights.Add(Mathf.FloorToInt(val * (mod *= 100)));
         }
 
         // Turns the weights into running totals so one roll in [0, sum) picks an index.
-        for (int i = 1; i < tupleCount; ++i)
-            tuples[i] += tuples[i - 1];
+        for (int i = 1; i < weightCount; ++i)
+            weights[i] += weights[i - 1];
 
-        int sum = tuples[tuples.Count - 1];
-        int val2 = UnityEngine.Random.Range(0, sum);
-        for (int i = 0; i < tupleCount; ++i)
+        int sum = weights[weights.Count - 1];
+        int roll = UnityEngine.Random.Range(0, sum);
+        for (int i = 0; i < weightCount; ++i)
         {
-            if (val2 < tuples[i])
+            if (roll < weights[i])
                 return i;
         }
         return 0;
@@ -383,23 +383,23 @@ public class LevelGenerator : MonoBehaviour
 
     private int ChooseRandomEnemy()
     {
-        int tupleCount = enemyPrefabs.Count;
-        var tuples = new List<int>();
-        for (int i = 0; i < tupleCount; ++i)
+        int weightCount = enemyPrefabs.Count;
+        var weights = new List<int>();
+        for (int i = 0; i < weightCount; ++i)
         {
-            int val = (tupleCount - i);
+            int val = (weightCount - i);
             float mod = val / 2.0f;
-            tuples.Add(Mathf.FloorToInt(val * (mod *= 100)));
+            weights.Add(Mathf.FloorToInt(val * (mod *= 100)));
         }
 
-        for (int i = 1; i < tupleCount; ++i)
-            tuples[i] += tuples[i - 1];
+        for (int i = 1; i < weightCount; ++i)
+            weights[i] += weights[i - 1];
 
-        int sum = tuples[tuples.Count - 1];
-        int val2 = UnityEngine.Random.Range(0, sum);
-        for (int i = 0; i < tupleCount; ++i)
+        int sum = weights[weights.Count - 1];
+        int roll = UnityEngine.Random.Range(0, sum);
+        for (int i = 0; i < weightCount; ++i)
         {
-            if (val2 < tuples[i])
+            if (roll < weights[i])
                 return i;
         }
         return 0;
