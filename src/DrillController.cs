@@ -65,8 +65,8 @@ public class DrillController : MonoBehaviour
         }
         else
         {
-            var tileData2 = new TileData(currentTile);
-            int tileId = tileData2.tileId;
+            var currentTileData = new TileData(currentTile);
+            int tileId = currentTileData.tileId;
             if (IsDrillable(tileId))
             {
                 GetComponentInChildren<Animator>().speed = 4.0f;
@@ -76,7 +76,6 @@ public class DrillController : MonoBehaviour
                 // 3.
                 if (drillTimer >= (0.5 - (drillLevel*drillLevel)*0.01f))
                 {
-                    int drillableId = tileId;
                     // Currently only resources follow a specific pattern:
                     // ResourceEmpty => ResourceType => ResourceEmpty
                     // And they represent 7 steps of drilling
@@ -92,7 +91,7 @@ public class DrillController : MonoBehaviour
                         audioSource.PlayOneShot(dropResourceSFX);
                         // The resource is chosen from the id before drilling, since the map now
                         // holds 0.
-                        Game.instance.resourceSpawner.SpawnResourceBasedOnTileId(drillHeadPosition, drillableId);
+                        Game.instance.resourceSpawner.SpawnResourceBasedOnTileId(drillHeadPosition, tileId);
                         Game.instance.levelGenerator.EmptyAndReevaluateTile(drillHeadPosition);
                     }
                     else
